@@ -89,7 +89,7 @@ public sealed class TextStyleTableRecord : SymbolTableRecord
     public bool IsVertical { get; set; }
     /// <summary>2 = backwards, 4 = upside down.</summary>
     public byte FlagBits { get; set; }
-    public FontDescriptor Font { get; set; }
+    public FontDescriptor Font { get; set; } = new("", false, false, 0, 0);
     public AnnotativeStates Annotative { get; set; }
     public bool PaperOrientation { get; private set; }
 
