@@ -35,6 +35,7 @@ using System.Threading;
 using System.Windows.Media;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core;
 using Env = System.Environment;
+using Exception = System.Exception;
 
 namespace Alrato.DiG.CAD.Main
 {
@@ -65,9 +66,8 @@ namespace Alrato.DiG.CAD.Main
                   new SystemVariableChangedEventHandler(AcadThemeHandler);
 
                 // The logger is built before the services because ConfigServices registers the
-                // static Log.Logger. Note that the logger returned here is kept only in _logger
-                // and is not assigned to Log.Logger.
-                _logger = ConfigLogger();
+                // static Log.Logger, so it is assigned there as well as kept in _logger.
+                Log.Logger = _logger = ConfigLogger();
                 // Services resolves through this provider, so the pipe start and document handling
                 // below must come after this line.
                 ServiceProvider = ConfigServices();

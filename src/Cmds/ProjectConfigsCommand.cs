@@ -12,8 +12,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Serilog;
 using Exception = System.Exception;
 using Alrato.DiG.CAD.Main.Cmds.Base;
-using Alrato.DiG.CAD.Main.Services.LayerManage;
-using Alrato.DiG.Core.Helper;
 
 namespace Alrato.DiG.CAD.Main.Cmds;
 

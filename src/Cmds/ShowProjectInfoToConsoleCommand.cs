@@ -74,7 +74,7 @@ public sealed class ShowProjectInfoToConsoleCommand : FsCommand
     {
         // For a drawing under a DesignType.单体 parent, the output is the project line, then the 单体
         // line, then the drawing line. Otherwise it is the project line, then the root designer
-        // line, then an empty line, then the drawing line.
+        // line, then the drawing line.
         StringBuilder sb = new("项目类型:" + project.DesignType.ToChinese() + " 项目名称:" + project.Name + " 项目Id:" + project.ProjectId);
         // Only the drawing's direct parent is tested: a 单体 parent contributes its own name, id and
         // designer, and any other parent gets the root project's designer.
@@ -86,7 +86,7 @@ public sealed class ShowProjectInfoToConsoleCommand : FsCommand
         else
         {
             sb.AppendLine();
-            sb.AppendLine("设计人:" + project.Designer);
+            sb.Append("设计人:" + project.Designer);
         }
         sb.AppendLine();
         sb.Append("图纸名称:" + drawing.Name + " 图纸类型:" + drawing.FileType);

@@ -9,7 +9,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
-using Exception = Autodesk.AutoCAD.Runtime.Exception;
+using Exception = System.Exception;
 using Alrato.DiG.CAD.Main.Attributes;
 using Alrato.DiG.CAD.Main.Cmds.Base;
 using Alrato.DiG.CAD.Main.TextStyleManage.Views;
@@ -26,9 +26,7 @@ public class TextStyleManageCmd : FsCommand
     [CommandMethod("DiGGroup", CmdName, CommandFlags.Modal)]
     public override void Run()
     {
-        // Exception is aliased to Autodesk.AutoCAD.Runtime.Exception here, so only that type is
-        // caught and logged; any other exception from building or showing the window propagates to
-        // the caller.
+        // Any failure building or showing the window is caught and logged.
         try
         {
             TextStyleManageView manageView = new TextStyleManageView();

@@ -29,7 +29,7 @@ internal static class EnumExtensions {
         return e.GetType().GetField(e.ToString()).GetCustomAttribute<TAttribute>();
     }
     
-    public static string CombineEnumMessage<TEnum>(string preMessage, TEnum defaultValue)
+    public static string CombineEnumMessage<TEnum>(this string preMessage, TEnum defaultValue)
         where TEnum : Enum {
         // Every member needs a TitleAttribute, since .Name is read without a null check. For
         // members Left=0 and Right=1, default Right and prefix "Side", the result is

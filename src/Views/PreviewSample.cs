@@ -6,6 +6,7 @@ using System.Windows;
 using Autodesk.AutoCAD.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Window = System.Windows.Window;
 
 namespace Alrato.DiG.CAD.Main.Views;
 

@@ -2,9 +2,6 @@ namespace Alrato.DiG.CAD.Main.OperateWizard.Models
 {
     public class ButtonModel
     {
-        /// <summary>
-        /// Parameter order differs from property names; see the caller for which value lands where.
-        /// </summary>
         public ButtonModel(string cmd, string cmdName, string cmdNote)
         {
             Cmd = cmd;

@@ -210,9 +210,8 @@ namespace Alrato.DiG.CAD.Main.OperateWizard.ViewModel
                 group = new GroupModel(groupName);
                 groups.Add(group);
             }
-            // The constructor's first parameter is stored as Cmd, so Cmd holds the button name and
-            // CmdName the command text.
-            var btn = new ButtonModel(btnName, cmd, note);
+            // Cmd holds the command text and CmdName the button name.
+            var btn = new ButtonModel(cmd, btnName, note);
             if (!string.IsNullOrEmpty(image))
             {
                 string noFoundPath = Path.Combine(_icoDir, "NotFoundIcon.png");

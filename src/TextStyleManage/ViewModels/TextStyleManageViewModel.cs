@@ -9,7 +9,6 @@ using System.Windows;
 using Alrato.DiG.CAD.Public.TextStyleManage.Models;
 using Alrato.DiG.CAD.Public.TextStyleManage.Utils;
 using Alrato.DiG.CAD.Main.TextStyleManage.Models;
-using Syncfusion.Windows.Controls.Input;
 
 namespace Alrato.DiG.CAD.Main.TextStyleManage.ViewModels
 {
@@ -117,10 +116,8 @@ namespace Alrato.DiG.CAD.Main.TextStyleManage.ViewModels
                 // The dictionary is refreshed from the grid items before any style is added or
                 // checked.
                 TextStyleManager.UpdateTextStyleDictionary(infoList);
-                // Styles are created from _textStyleInfoList as loaded or restored, not from the
-                // edited infoList, so edits made in the grid only reach the drawing through the
-                // dictionary update above.
-                foreach (var info in _textStyleInfoList)
+                // Styles are created from the edited infoList, so grid edits reach the drawing.
+                foreach (var info in infoList)
                 {
                     // Entries with an empty or null StyleName are skipped, so they never create a
                     // style in the drawing, though they are still written to the config file.
@@ -155,9 +152,8 @@ namespace Alrato.DiG.CAD.Main.TextStyleManage.ViewModels
             {
                 List<TextStyleInfo> infoList = ConvertStyleInfos(TextStyleItems);
                 TextStyleManager.UpdateTextStyleDictionary(infoList);
-                // Styles are overwritten from _textStyleInfoList as loaded or restored, while
-                // infoList built from the grid is what gets written to the config file.
-                foreach (var info in _textStyleInfoList)
+                // Styles are overwritten from the edited infoList, the list written to the file.
+                foreach (var info in infoList)
                 {
                     if (string.IsNullOrEmpty(info.StyleName))
                     {
