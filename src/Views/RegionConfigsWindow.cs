@@ -14,6 +14,7 @@ public partial class RegionConfigsWindow : ChromelessWindow {
         this.SetTheme();
         InitializeComponent();
         DataContext = Vm = viewModel;
+        Loaded += (_, _) => Vm.LoadedCommand.Execute(this);
         Closing += ClosingHandler;
     }
 
