@@ -43,21 +43,27 @@ public sealed class DesktopStandIn : IDisposable
         _ocp = new OcpServer(Path.Combine(AppContext.BaseDirectory, "seed.json"), Workspace.Token, _out);
         _server.MessageReceived += async (_, e) =>
         {
-            var call = JsonNode.Parse(e.Message)!.AsObject();
-            var name = (string?)call["Name"];
-            if (name == "GetActiveWorkspace")
-            {
-                var reply = ReturnMethodResultFactory.Create(JsonSerializer.Serialize(Workspace));
-                await e.Connection.WriteAsync(JsonSerializer.Serialize(reply));
-                _out.WriteLine("GetActiveWorkspace → " + Workspace.LocalDirectory);
-                return;
-            }
-
-            call.Remove("Type");
-            call.Remove("Name");
-            _out.WriteLine($"{name} {call.ToJsonString(Readable)}");
+            try { await AnswerAsync(e.Connection, e.Message); }
+            catch (Exception ex) { _out.WriteLine("错误: " + ex.Message); }
         };
         _cad.MessageReceived += (_, e) => _reply?.TrySetResult(e.Message);
+    }
+
+    private async Task AnswerAsync(IPipeConnection<string> connection, string message)
+    {
+        var call = JsonNode.Parse(message)!.AsObject();
+        var name = (string?)call["Name"];
+        if (name == "GetActiveWorkspace")
+        {
+            var reply = ReturnMethodResultFactory.Create(JsonSerializer.Serialize(Workspace));
+            await connection.WriteAsync(JsonSerializer.Serialize(reply));
+            _out.WriteLine("GetActiveWorkspace → " + Workspace.LocalDirectory);
+            return;
+        }
+
+        call.Remove("Type");
+        call.Remove("Name");
+        _out.WriteLine($"{name} {call.ToJsonString(Readable)}");
     }
 
     /// <summary>What GetActiveWorkspace answers; ApiBaseUrl is set by Start.</summary>
