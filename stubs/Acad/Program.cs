@@ -44,7 +44,7 @@ catch (System.Exception e)
 
 while (true)
 {
-    Console.Write("Command: ");
+    Console.Write("\nCommand: ");
     var line = Console.ReadLine();
     if (line == null) break;
     RunAll(line);
