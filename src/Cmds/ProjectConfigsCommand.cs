@@ -18,7 +18,7 @@ namespace Alrato.DiG.CAD.Main.Cmds;
 /// <summary>
 /// 获取项目配置信息
 /// </summary>
-internal class ProjectConfigsCommand : FsCommand
+public class ProjectConfigsCommand : FsCommand
 {
     private const string GlobalName = "DiGProjectConfigs";
     public override string CommandName => GlobalName;

@@ -27,7 +27,8 @@ try
     Type[] types;
     try { types = assembly.GetTypes(); }
     catch (ReflectionTypeLoadException e) { types = e.Types.OfType<Type>().ToArray(); } // e.g. windows, when WPF is absent
-    foreach (var method in types.SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)))
+    // As AutoCAD does for an assembly without CommandClass attributes: public methods of public types.
+    foreach (var method in types.Where(t => t.IsVisible).SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly)))
         if (method.GetCustomAttribute<CommandMethodAttribute>() is { } command)
             commands[command.GlobalName] = method;
     var appType = types.FirstOrDefault(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract);
@@ -52,7 +53,7 @@ while (true)
 }
 Console.WriteLine();
 
-foreach (var document in Application.DocumentManager.ToList()) document.CloseAndDiscard();
+foreach (var document in Application.DocumentManager.Cast<Autodesk.AutoCAD.ApplicationServices.Document>().ToList()) document.CloseAndDiscard();
 try { app?.Terminate(); }
 catch (System.Exception e) { Console.WriteLine($"Exception in Terminate: {Unwrap(e)}"); }
 return 0;
