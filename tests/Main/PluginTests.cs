@@ -1,15 +1,19 @@
-// Parts of the plug-in that run without WPF or a drawing: the project-info text, the layer window's
-// loading and the Sentry sink.
+// Parts of the plug-in that run without WPF or a drawing: command registration, the project-info text,
+// a region parameter's number, the layer window's loading and the Sentry sink.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Alrato.DiG.CAD.Main.Cmds;
 using Alrato.DiG.CAD.Main.LayerManage.ViewModels;
+using Alrato.DiG.CAD.Main.Models.Parameters;
 using Alrato.DiG.CAD.Main.SentrySerilogSink;
 using Alrato.DiG.CAD.Public.LayerManage.Models;
 using Alrato.DiG.CAD.Public.LayerManage.Utils;
+using Alrato.DiG.Core.DiGConfigs;
 using Alrato.DiG.Core.DiGProjects;
+using Autodesk.AutoCAD.Runtime;
 using Sentry;
 using Serilog;
 using Xunit;
@@ -18,6 +22,18 @@ namespace Alrato.DiG.Tests.Main;
 
 public class PluginTests
 {
+    [Fact]
+    public void Commands_ArePublicMethodsOfPublicTypes_AsAutoCadRegistersThem()
+    {
+        Type[] types;
+        try { types = typeof(OutLineCommand).Assembly.GetTypes(); }
+        catch (ReflectionTypeLoadException e) { types = e.Types.OfType<Type>().ToArray(); } // windows need WPF
+        var commands = types.SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
+            .Where(m => m.GetCustomAttribute<CommandMethodAttribute>() != null).ToArray();
+        Assert.Contains(commands, m => m.GetCustomAttribute<CommandMethodAttribute>()!.GlobalName == "DiGProjectConfigs");
+        Assert.All(commands, m => Assert.True(m.IsPublic && m.DeclaringType!.IsVisible, m.DeclaringType!.FullName));
+    }
+
     [Fact]
     public void ProjectInfo_Names单体OrDesigner_OneLineEach()
     {
@@ -31,6 +47,15 @@ public class PluginTests
         drawing.Parent = project;
         Assert.Equal(string.Join(Environment.NewLine, head, "设计人:张三", tail, ""),
             ShowProjectInfoToConsoleCommand.GetProjectInfoString(project, drawing).ToString());
+    }
+
+    [Fact]
+    public void RegionParameter_SavedNumber_ShowsInTheNumberEditorUnchanged()
+    {
+        var model = new RegionParameterModel(new RegionParameter { Name = "管径", Value = "50", Shoubian = true }, null!);
+        Assert.Equal(RegionParameterVelueType.Number, model.ValueType);
+        Assert.Equal(50, model.NumberValue);
+        Assert.False(model.IsChanged);
     }
 
     [Fact]

@@ -15,6 +15,7 @@ namespace Alrato.DiG.CAD.Main.Models.Parameters
             // leaving IsChanged false.
             _name = regionParameter.Name;
             _value = regionParameter.Value;
+            if (double.TryParse(regionParameter.Value, out var number)) _numberValue = number;
             _options = regionParameter.Options;
             _expression = regionParameter.Expression;
             _groupName = regionParameter.GroupName;
