@@ -113,8 +113,8 @@ public sealed class DesktopStandIn : IDisposable
 
     public void Dispose()
     {
-        _cad.Dispose();
-        _server.Dispose();
+        _cad.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        _server.DisposeAsync().AsTask().GetAwaiter().GetResult();
         _ocp.Dispose();
     }
 

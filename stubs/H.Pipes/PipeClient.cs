@@ -7,7 +7,7 @@ using H.Pipes.Args;
 
 namespace H.Pipes
 {
-    public sealed class PipeClient<T>(string pipeName) : IPipeConnection<T>, IDisposable, IAsyncDisposable
+    public sealed class PipeClient<T>(string pipeName) : IPipeConnection<T>
     {
         private readonly CancellationTokenSource _cts = new();
         private readonly SemaphoreSlim _connectLock = new(1, 1);
@@ -78,15 +78,10 @@ namespace H.Pipes
             return connection.WriteAsync(value, cancellationToken);
         }
 
-        public void Dispose()
+        public ValueTask DisposeAsync()
         {
             _cts.Cancel();
             _connection?.Dispose();
-        }
-
-        public ValueTask DisposeAsync()
-        {
-            Dispose();
             return ValueTask.CompletedTask;
         }
     }

@@ -12,7 +12,7 @@ using H.Pipes.Args;
 
 namespace H.Pipes
 {
-    public interface IPipeConnection<T>
+    public interface IPipeConnection<T> : IAsyncDisposable
     {
         event EventHandler<ConnectionMessageEventArgs<T>>? MessageReceived;
         Task WriteAsync(T value, CancellationToken cancellationToken = default);
@@ -85,6 +85,12 @@ namespace H.Pipes
             if (Interlocked.Exchange(ref _closed, 1) != 0) return;
             stream.Dispose();
             Disconnected?.Invoke(this, new ConnectionEventArgs<T>(this));
+        }
+
+        public ValueTask DisposeAsync()
+        {
+            Dispose();
+            return ValueTask.CompletedTask;
         }
     }
 }

@@ -9,7 +9,7 @@ using H.Pipes.Args;
 
 namespace H.Pipes
 {
-    public sealed class PipeServer<T>(string pipeName) : IPipeConnection<T>, IDisposable, IAsyncDisposable
+    public sealed class PipeServer<T>(string pipeName) : IPipeConnection<T>
     {
         private readonly List<PipeConnection<T>> _connections = new();
         private readonly CancellationTokenSource _cts = new();
@@ -65,17 +65,12 @@ namespace H.Pipes
             return Task.WhenAll(targets.Select(c => c.WriteAsync(value, cancellationToken)));
         }
 
-        public void Dispose()
+        public ValueTask DisposeAsync()
         {
             _cts.Cancel();
             PipeConnection<T>[] all;
             lock (_connections) all = _connections.ToArray();
             foreach (var connection in all) connection.Dispose();
-        }
-
-        public ValueTask DisposeAsync()
-        {
-            Dispose();
             return ValueTask.CompletedTask;
         }
     }

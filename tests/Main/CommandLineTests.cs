@@ -42,7 +42,7 @@ public sealed class CommandLineTests : IDisposable
 
     public void Dispose()
     {
-        if (Application.DocumentManager.Contains(_doc)) _doc.CloseAndDiscard();
+        if (Application.DocumentManager.Cast<Document>().Contains(_doc)) _doc.CloseAndDiscard();
         Console.SetIn(_in);
         Console.SetOut(_out);
         File.Delete(_file);
@@ -65,6 +65,7 @@ public sealed class CommandLineTests : IDisposable
             Sent.Add(value);
             return Task.CompletedTask;
         }
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
     }
 
     private string[] LineLayers()

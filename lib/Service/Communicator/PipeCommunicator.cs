@@ -25,8 +25,8 @@ public abstract class PipeCommunicator(string pipeName) : IDisposable
 
     public virtual void Dispose()
     {
-        _client?.Dispose();
-        _server?.Dispose();
+        _client?.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        _server?.DisposeAsync().AsTask().GetAwaiter().GetResult();
         _client = null;
         _server = null;
         GC.SuppressFinalize(this);

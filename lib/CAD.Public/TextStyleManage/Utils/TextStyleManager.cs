@@ -62,7 +62,7 @@ public static class TextStyleManager
     /// <summary>The drawing's text styles: name → id.</summary>
     public static Dictionary<string, ObjectId> GetExistStyles() =>
         Run(tr => ((TextStyleTable)tr.GetObject(Database.TextStyleTableId, OpenMode.ForRead))
-            .ToDictionary(id => ((TextStyleTableRecord)tr.GetObject(id, OpenMode.ForRead)).Name));
+            .Cast<ObjectId>().ToDictionary(id => ((TextStyleTableRecord)tr.GetObject(id, OpenMode.ForRead)).Name));
 
     /// <summary>The style's settings, or null when the id is no text style.</summary>
     public static TextStyleInfo? GetStyleInfoByObjectId(ObjectId objectId)
@@ -91,7 +91,7 @@ public static class TextStyleManager
                 Backwards = (style.FlagBits & 2) != 0,
                 UpsideDown = (style.FlagBits & 4) != 0,
                 Annotative = style.Annotative == AnnotativeStates.True,
-                PaperOrientation = style.Annotative == AnnotativeStates.True && style.PaperOrientation,
+                PaperOrientation = style.PaperOrientation == PaperOrientationStates.True,
             };
         });
     }

@@ -44,7 +44,7 @@ public sealed class DocumentLock : IDisposable
     public void Dispose() => Monitor.Exit(Core.Application.CommandLock);
 }
 
-public sealed class DocumentCollection : IEnumerable<Document>
+public sealed class DocumentCollection : IEnumerable
 {
     private readonly List<Document> _documents = new();
 
@@ -69,8 +69,7 @@ public sealed class DocumentCollection : IEnumerable<Document>
         DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs(document.Name));
     }
 
-    public IEnumerator<Document> GetEnumerator() => _documents.GetEnumerator();
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    public IEnumerator GetEnumerator() => _documents.GetEnumerator();
 }
 
 public delegate void DocumentDestroyedEventHandler(object sender, DocumentDestroyedEventArgs e);

@@ -13,6 +13,14 @@ public abstract class DBObject : IDisposable
 
     /// <summary>Objects here are always writable, so this only keeps the caller's flow.</summary>
     public void UpgradeOpen() { }
+
+    private bool _paperOrientation;
+    public AnnotativeStates Annotative { get; set; }
+    /// <summary>Applies to annotative objects only.</summary>
+    public PaperOrientationStates PaperOrientation => Annotative != AnnotativeStates.True ? PaperOrientationStates.NotApplicable
+        : _paperOrientation ? PaperOrientationStates.True : PaperOrientationStates.False;
+    public void SetPaperOrientation(bool value) => _paperOrientation = value;
+
     public void Dispose() { }
 }
 

@@ -27,6 +27,8 @@ public enum OpenMode { ForRead, ForWrite, ForNotify }
 
 public enum AnnotativeStates { NotApplicable, True, False }
 
+public enum PaperOrientationStates { NotApplicable, True, False }
+
 public enum DxfCode { Start = 0, LayerName = 8 }
 
 /// <summary>A DXF group code with its value, as selection filters use them.</summary>

@@ -10,7 +10,7 @@ using Autodesk.AutoCAD.GraphicsInterface;
 namespace Autodesk.AutoCAD.DatabaseServices;
 
 /// <summary>Records by name (case-insensitive); enumerates their ids.</summary>
-public abstract class SymbolTable : DBObject, IEnumerable<ObjectId>
+public abstract class SymbolTable : DBObject, IEnumerable
 {
     private List<ObjectId> _records = new();
 
@@ -29,8 +29,19 @@ public abstract class SymbolTable : DBObject, IEnumerable<ObjectId>
     private ObjectId Find(string name) =>
         _records.FirstOrDefault(id => string.Equals(((SymbolTableRecord)id.Object).Name, name, StringComparison.OrdinalIgnoreCase));
 
-    public IEnumerator<ObjectId> GetEnumerator() => _records.GetEnumerator();
+    public SymbolTableEnumerator GetEnumerator() => new(_records.GetEnumerator());
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+}
+
+public sealed class SymbolTableEnumerator : IEnumerator
+{
+    private readonly IEnumerator<ObjectId> _ids;
+    internal SymbolTableEnumerator(IEnumerator<ObjectId> ids) => _ids = ids;
+
+    public ObjectId Current => _ids.Current;
+    object IEnumerator.Current => Current;
+    public bool MoveNext() => _ids.MoveNext();
+    public void Reset() => _ids.Reset();
 }
 
 public abstract class SymbolTableRecord : DBObject
@@ -47,7 +58,7 @@ public sealed class LinetypeTable : SymbolTable;
 public sealed class TextStyleTable : SymbolTable;
 
 /// <summary>A block; model space and paper space are the two every drawing has. Enumerates its entities' ids.</summary>
-public sealed class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
+public sealed class BlockTableRecord : SymbolTableRecord, IEnumerable
 {
     public const string ModelSpace = "*Model_Space";
     public const string PaperSpace = "*Paper_Space";
@@ -62,8 +73,19 @@ public sealed class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
         return id;
     }
 
-    public IEnumerator<ObjectId> GetEnumerator() => _entities.GetEnumerator();
+    public BlockTableRecordEnumerator GetEnumerator() => new(_entities.GetEnumerator());
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+}
+
+public sealed class BlockTableRecordEnumerator : IEnumerator
+{
+    private readonly IEnumerator<ObjectId> _ids;
+    internal BlockTableRecordEnumerator(IEnumerator<ObjectId> ids) => _ids = ids;
+
+    public ObjectId Current => _ids.Current;
+    object IEnumerator.Current => Current;
+    public bool MoveNext() => _ids.MoveNext();
+    public void Reset() => _ids.Reset();
 }
 
 public sealed class LayerTableRecord : SymbolTableRecord
@@ -90,8 +112,4 @@ public sealed class TextStyleTableRecord : SymbolTableRecord
     /// <summary>2 = backwards, 4 = upside down.</summary>
     public byte FlagBits { get; set; }
     public FontDescriptor Font { get; set; } = new("", false, false, 0, 0);
-    public AnnotativeStates Annotative { get; set; }
-    public bool PaperOrientation { get; private set; }
-
-    public void SetPaperOrientation(bool value) => PaperOrientation = value;
 }

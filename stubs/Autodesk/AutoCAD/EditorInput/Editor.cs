@@ -64,7 +64,7 @@ public sealed class Editor
     {
         var db = _document.Database;
         var modelSpace = db.Get<BlockTableRecord>(db.Get<BlockTable>(db.BlockTableId)[BlockTableRecord.ModelSpace]);
-        var ids = modelSpace.Where(id => filter.Values.All(v => Matches(db.Get<Entity>(id), v))).ToArray();
+        var ids = modelSpace.Cast<ObjectId>().Where(id => filter.Values.All(v => Matches(db.Get<Entity>(id), v))).ToArray();
         return ids.Length == 0 ? new(PromptStatus.Error, null) : new(PromptStatus.OK, new SelectionSet(ids));
     }
 
