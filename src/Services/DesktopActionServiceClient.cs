@@ -28,6 +28,11 @@ namespace Alrato.DiG.CAD.Main.Services
         /// </summary>
         bool isWaitingForServerResponse = false;
 
+        /// <summary>
+        /// How long GetActiveWorkspace waits for the reply before it fails with TimeoutException.
+        /// </summary>
+        static readonly TimeSpan ReplyTimeout = TimeSpan.FromSeconds(5);
+
         IPipeConnection<string>? _connection;
         /// <summary>
         /// Calls made before Initialize fail here; the notification methods report that failure
@@ -143,12 +148,16 @@ namespace Alrato.DiG.CAD.Main.Services
 
                 await this.WriteAsync(new GetActiveWorkspaceClientMethod()).ConfigureAwait(false);
 
-                var result = await tcs.Task;
+                // A reply lost with a closed application or a dropped pipe ends in TimeoutException.
+                var result = await tcs.Task.WaitAsync(ReplyTimeout);
                 this.isWaitingForServerResponse = false;
                 return result;
             }
             catch (Exception exception)
             {
+                // Detached here too, so a failed write or a timeout leaves no handler for the next
+                // message.
+                if (_connection != null) _connection.MessageReceived -= HandleGetActiveWorkspaceMessageReceived;
                 this.isWaitingForServerResponse = false;
                 OnExceptionOccurred(exception);
                 // After clearing the flag and reporting through ExceptionOccurred, the same
@@ -160,30 +169,40 @@ namespace Alrato.DiG.CAD.Main.Services
             // this request.
             void HandleGetActiveWorkspaceMessageReceived(object? sender, ConnectionMessageEventArgs<string> e)
             {
-                var json = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
-                string? workspace = null;
-                var returnResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(json);
-                // A reply whose ResultType is not "String", or whose Result is null, leaves
-                // workspace null and faults the task with JsonException.
-                if (returnResult?.ResultType == "String")
+                try
                 {
-                    var stringResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<string>>(json);
-                    if (stringResult != null)
+                    var json = e.Message ?? throw new ArgumentException("Message property of received H.Pipes.Args.ConnectionMessageEventArgs<string> object is null");
+                    string? workspace = null;
+                    var returnResult = JsonSerializer.Deserialize<ReturnMethodResultRequest>(json);
+                    // A reply whose ResultType is not "String", or whose Result is null, leaves
+                    // workspace null and faults the task with JsonException.
+                    if (returnResult?.ResultType == "String")
                     {
-                        workspace = stringResult.Result;
+                        var stringResult = JsonSerializer.Deserialize<ReturnMethodResultRequest<string>>(json);
+                        if (stringResult != null)
+                        {
+                            workspace = stringResult.Result;
+                        }
+                    }
+
+                    // Unsubscribing before completing the task makes the handler consume exactly one
+                    // message.
+                    this.Connection.MessageReceived -= HandleGetActiveWorkspaceMessageReceived;
+                    if (workspace == null)
+                    {
+                        tcs.SetException(new JsonException("Failed to deserialize JSON result"));
+                    }
+                    else
+                    {
+                        tcs.SetResult(workspace);
                     }
                 }
-
-                // Unsubscribing before completing the task makes the handler consume exactly one
-                // message.
-                this.Connection.MessageReceived -= HandleGetActiveWorkspaceMessageReceived;
-                if (workspace == null)
+                catch (Exception exception)
                 {
-                    tcs.SetException(new JsonException("Failed to deserialize JSON result"));
-                }
-                else
-                {
-                    tcs.SetResult(workspace);
+                    // A message that does not deserialize fails the waiting call instead of leaving
+                    // it without an answer.
+                    this.Connection.MessageReceived -= HandleGetActiveWorkspaceMessageReceived;
+                    tcs.TrySetException(exception);
                 }
             }
         }

@@ -1,6 +1,8 @@
 // The plug-in's pipe link against the desktop stand-in: CadStarted on connect, IsHealth and a bad
-// request answered by CadActionService, the workspace through DesktopWeaker.
+// request answered by CadActionService, the workspace through DesktopWeaker; a missing or bad reply
+// to the workspace request fails that call and leaves the client usable.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -41,5 +43,26 @@ public sealed class PipeTests
         var workspace = await new DesktopWeaker(communicator, client).GetWorkspace();
         Assert.Equal(desktop.Workspace.LocalDirectory, workspace!.LocalDirectory);
         Assert.Equal(desktop.Workspace.ApiBaseUrl, workspace.ApiBaseUrl);
+    }
+
+    [Fact]
+    public async Task GetActiveWorkspace_MissingOrBadReply_FailsAndFreesTheClient()
+    {
+        var replies = new Queue<string?>(new[] { null, "not json", JsonSerializer.Serialize(ReturnMethodResultFactory.Create("ws")) });
+        await using var desktop = new PipeServer<string>("Alrato.DiG.Tests." + Guid.NewGuid().ToString("N"));
+        desktop.MessageReceived += async (_, e) =>
+        {
+            var reply = replies.Dequeue();
+            if (reply != null) await e.Connection.WriteAsync(reply);
+        };
+        await desktop.StartAsync();
+        await using var pipe = new PipeClient<string>(desktop.PipeName);
+        await pipe.ConnectAsync();
+        var client = new DesktopActionServiceClient();
+        client.Initialize(pipe);
+
+        await Assert.ThrowsAsync<TimeoutException>(() => client.GetActiveWorkspace()).WaitAsync(TimeSpan.FromSeconds(20));
+        await Assert.ThrowsAnyAsync<JsonException>(() => client.GetActiveWorkspace()).WaitAsync(TimeSpan.FromSeconds(2));
+        Assert.Equal("ws", await client.GetActiveWorkspace());
     }
 }
