@@ -139,6 +139,8 @@ public sealed partial class RegionConfigsWindowViewModel : ObservableObject
                 IsActive = RegionConfigs.Count == 0
             };
             RegionConfigs.Add(model);
+            // The first config becomes the drawing's active one, as ActiveSelectedConfig does.
+            if (model.IsActive) DrawingConfig!.ActiveRegionInfoConfigId = config.CadConfigurationData.ConfigId;
         }
         catch (Exception e)
         {

@@ -43,7 +43,7 @@ public sealed partial class NewRegionConfigDialogViewModel : ObservableObject {
         int i = 1;
         var solveNewName = SelectedSystem.TrimEndDigit();
         while (_existsConfigNames.Contains(solveNewName)) {
-            solveNewName = SelectedSystem + (i++);
+            solveNewName = SelectedSystem.TrimEndDigit() + (i++);
         }
 
         return solveNewName;

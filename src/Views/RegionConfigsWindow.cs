@@ -19,8 +19,8 @@ public partial class RegionConfigsWindow : ChromelessWindow {
     }
 
     private void ClosingHandler(object sender, CancelEventArgs e) {
-        // The handler is removed first, so the confirmation is asked at most once: a close it
-        // cancels goes through without a prompt next time.
+        // The handler is removed first, so the confirmation is asked at most once per close; a
+        // close it cancels attaches it again below.
         Closing -= ClosingHandler;
         if (Vm.UserCancel) {
             return;
@@ -28,6 +28,7 @@ public partial class RegionConfigsWindow : ChromelessWindow {
 
         if (!Vm.PromptUserCancel(this)) {
             e.Cancel = true;
+            Closing += ClosingHandler;
         }
     }
 
