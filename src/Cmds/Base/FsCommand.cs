@@ -66,9 +66,9 @@ public abstract class FsCommand : IFsCommand
                 ThrowNotSupported(doc.Name + " 未保存，请使用一个ocp预算或者详图项目！");
             }
 
-            // Case-sensitive, culture-sensitive prefix test: the drawing's full path must begin
-            // with the workspace's local directory string.
-            if (!doc.Name.StartsWith(workSpace.LocalDirectory))
+            // Case-insensitive prefix test: the drawing's full path must lie inside the workspace's
+            // local directory, not in a sibling folder whose name merely begins the same way.
+            if (!doc.Name.StartsWith(Path.TrimEndingDirectorySeparator(workSpace.LocalDirectory) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 ThrowNotSupported("当前打开的项目不是客户端配置的工作区，请检查！");
             }
