@@ -59,9 +59,8 @@ namespace Alrato.DiG.CAD.Main
             {
                 MainThreadId = Thread.CurrentThread.ManagedThreadId;
 
-                // Once subscribed, IsDark is refreshed only when COLORTHEME changes. It keeps its
-                // false default until the first change, even if the session starts in the dark
-                // theme.
+                // IsDark is read once here and then refreshed whenever COLORTHEME changes.
+                IsDark = CurrentThemeIsDark();
                 AcadApp.Application.SystemVariableChanged +=
                   new SystemVariableChangedEventHandler(AcadThemeHandler);
 
