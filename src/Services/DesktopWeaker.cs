@@ -102,7 +102,7 @@ namespace Alrato.DiG.CAD.Main.Services
         {
             string? desktopLocation = null;
             // Reads the default value of the open command under this protocol key in HKLM.
-            RegistryKey? key = Registry.LocalMachine.OpenSubKey(
+            using RegistryKey? key = Registry.LocalMachine.OpenSubKey(
                 @"SOFTWARE\Classes\ocpclient\shell\open\command");
             var command = key?.GetValue("")?.ToString();
             if (!string.IsNullOrWhiteSpace(command))

@@ -52,7 +52,7 @@ internal static class EnumExtensions {
         var descriptionPairs = from p in enumNames
 
             select
-                $"{type.GetField(p).GetCustomAttribute<TitleAttribute>()?.Name ?? type.GetField(p).ToString()}({Convert.ToInt32(Enum.Parse(type, p))})";
+                $"{type.GetField(p).GetCustomAttribute<TitleAttribute>()?.Name ?? p}({Convert.ToInt32(Enum.Parse(type, p))})";
         string enumMessage = string.Join("/", descriptionPairs);
         enumMessage = $"[{enumMessage}]:";
         if (!string.IsNullOrEmpty(preMessage)) {

@@ -97,6 +97,9 @@ namespace Alrato.DiG.CAD.Main.LayerManage.ViewModels
             var layerInfos = ConvertCSVUtil.GetLayerListFromSheet(LayerManager.CfgAppPath);
 
             _allLayerModel = ConvertItemSource(layerInfos);
+            // The default sheet may hold other groups, so the list is rebuilt as InitSource does.
+            GroupList = _allLayerModel.Select(item => item.GroupName).Distinct().ToList();
+            if (!GroupList.Contains(SelectGroup)) SelectGroup = GroupList.FirstOrDefault();
             var filtered = new ObservableCollection<LayerInfoModel>();
             // Refilters with the current SelectGroup because setting it to the same value would
             // not raise OnSelectGroupChanged, so the grid would keep showing stale objects.
