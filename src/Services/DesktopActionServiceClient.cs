@@ -200,8 +200,7 @@ namespace Alrato.DiG.CAD.Main.Services
                 catch (Exception exception)
                 {
                     // A message that does not deserialize fails the waiting call instead of leaving
-                    // it without an answer.
-                    this.Connection.MessageReceived -= HandleGetActiveWorkspaceMessageReceived;
+                    // it without an answer; the catch above then detaches this handler.
                     tcs.TrySetException(exception);
                 }
             }
