@@ -234,17 +234,17 @@ namespace Alrato.DiG.CAD.Main
 
         void StartPipeClientService()
         {
-            // start CadPicpeCommunicator
-            var p = Services.GetRequiredService<CadPipeCommunicator>();
-            p.Start(Services.GetRequiredService<CadActionService>(), Services.GetRequiredService<DesktopActionServiceClient>());
+            // start CadPipeCommunicator
+            var communicator = Services.GetRequiredService<CadPipeCommunicator>();
+            communicator.Start(Services.GetRequiredService<CadActionService>(), Services.GetRequiredService<DesktopActionServiceClient>());
         }
 
         void SendCadExit()
         {
-            var p = Services.GetRequiredService<DesktopActionServiceClient>();
+            var client = Services.GetRequiredService<DesktopActionServiceClient>();
             // The wait is capped at one second so that shutting down the CAD application cannot
             // hang on an unresponsive desktop program. A timeout is not treated as an error.
-            p.CadExit(new CadExitMessage
+            client.CadExit(new CadExitMessage
             {
                 DateTime = DateTime.Now,
                 ProcessId = Process.GetCurrentProcess().Id,

@@ -17,12 +17,12 @@ public static class AcadTaskDialogUtils {
     private const int CancelButtonId = 2;
 
     public static void ShowWarning(string title, string message, Window parent = null) {
-        var result = new TaskDialog() {
+        var dialog = new TaskDialog() {
             WindowTitle = title,
             MainIcon = TaskDialogIcon.Warning,
             MainInstruction = message
         };
-        result.Show(parent == null
+        dialog.Show(parent == null
             ? Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle
             : new WindowInteropHelper(parent).Handle);
     }
@@ -50,11 +50,11 @@ public static class AcadTaskDialogUtils {
         };
         confirmDialog.Buttons.Add(new TaskDialogButton(OkButtonId, "确定"));
         confirmDialog.Buttons.Add(new TaskDialogButton(CancelButtonId, "取消"));
-        var b = confirmDialog.Show(parent == null
+        var result = confirmDialog.Show(parent == null
             ? Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle
             : new WindowInteropHelper(parent).Handle);
 
         // Any result other than the OK button's ID, such as pressing Cancel, yields false.
-        return b == OkButtonId;
+        return result == OkButtonId;
     }
 }

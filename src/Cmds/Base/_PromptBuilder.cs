@@ -48,7 +48,7 @@ public abstract class PromptBuilder(Document document)
         return PromptSomething(Document, message,
             () =>
             {
-                var dcl = Document.Editor;
+                var editor = Document.Editor;
                 // A null default leaves UseDefaultValue off, so the 0 is only a placeholder and is
                 // not offered to the user.
                 PromptIntegerOptions options = new(message)
@@ -56,7 +56,7 @@ public abstract class PromptBuilder(Document document)
                     DefaultValue = defaultValue ?? 0,
                     UseDefaultValue = defaultValue is not null
                 };
-                var result = dcl.GetInteger(options);
+                var result = editor.GetInteger(options);
                 return new PromptResultWrapper<int>(result.Status, result.Value);
             },
             _logResultToConsole);
@@ -130,13 +130,13 @@ public abstract class PromptBuilder(Document document)
         return PromptSomething(Document, message,
             () =>
             {
-                var dcl = Document.Editor;
+                var editor = Document.Editor;
                 PromptDoubleOptions options = new(message)
                 {
                     DefaultValue = defaultValue ?? 0,
                     UseDefaultValue = defaultValue is not null
                 };
-                var result = dcl.GetDouble(options);
+                var result = editor.GetDouble(options);
                 return new PromptResultWrapper<double>(result.Status, result.Value);
             },
             false);

@@ -18,7 +18,7 @@ public partial class LayerManagerView : Syncfusion.Windows.Shared.ChromelessWind
     {
         InitializeComponent();
         DataContext = new LayerManagerViewModel();
-        KeyDown += ModifyPrice_KeyDown;
+        KeyDown += CloseOnEscape_KeyDown;
         // 获取当前激活文档的CAD主窗体
         IntPtr hWnd = Process.GetCurrentProcess().MainWindowHandle;
         if (hWnd != IntPtr.Zero)
@@ -32,12 +32,12 @@ public partial class LayerManagerView : Syncfusion.Windows.Shared.ChromelessWind
 
     private void TextBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
-        if (sender is not TextBox dataWindow)
+        if (sender is not TextBox textBox)
         {
             return;
         }
         // Only the text box named LineWeight opens the line weight dialog.
-        if (dataWindow.Name == "LineWeight")
+        if (textBox.Name == "LineWeight")
         {
             LineWeightDialog dig = new LineWeightDialog();
             System.Windows.Forms.DialogResult res = dig.ShowDialog();
@@ -45,7 +45,7 @@ public partial class LayerManagerView : Syncfusion.Windows.Shared.ChromelessWind
             {
                 // The dialog returns an enum name, which is converted to its short display name.
                 var lineWeight = dig.LineWeight.ToString();
-                dataWindow.Text = LineWeightEnumConvert.GetSimNameFromEnumName(lineWeight);
+                textBox.Text = LineWeightEnumConvert.GetSimNameFromEnumName(lineWeight);
             }
         }
     }
@@ -70,7 +70,7 @@ public partial class LayerManagerView : Syncfusion.Windows.Shared.ChromelessWind
     /// <summary>
     /// Escape closes the window from any focused control.
     /// </summary>
-    private void ModifyPrice_KeyDown(object sender, KeyEventArgs e)
+    private void CloseOnEscape_KeyDown(object sender, KeyEventArgs e)
     {
         if(e.Key == Key.Escape)
         {

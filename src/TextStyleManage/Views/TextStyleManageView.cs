@@ -29,17 +29,17 @@ public partial class TextStyleManageView : ChromelessWindow {
     public TextStyleManageView() {
         InitializeComponent();
         DataContext = new TextStyleManageViewModel();
-        KeyDown += ModifyPrice_KeyDown;
+        KeyDown += CloseOnEscape_KeyDown;
         // A zero handle means the process has no main window, and the view is then shown without
         // an owner.
         nint handle = Process.GetCurrentProcess().MainWindowHandle;
         if (handle != IntPtr.Zero) {
-            WindowInteropHelper windowHandle = new WindowInteropHelper(this);
-            windowHandle.Owner = handle;
+            WindowInteropHelper helper = new WindowInteropHelper(this);
+            helper.Owner = handle;
         }
     }
 
-    private void ModifyPrice_KeyDown(object sender, KeyEventArgs e) {
+    private void CloseOnEscape_KeyDown(object sender, KeyEventArgs e) {
         if (e.Key == Key.Escape) {
             Close();
         }
