@@ -61,8 +61,7 @@ namespace Alrato.DiG.CAD.Main
 
                 // IsDark is read once here and then refreshed whenever COLORTHEME changes.
                 IsDark = CurrentThemeIsDark();
-                AcadApp.Application.SystemVariableChanged +=
-                  new SystemVariableChangedEventHandler(AcadThemeHandler);
+                AcadApp.Application.SystemVariableChanged += AcadThemeHandler;
 
                 // The logger is built before the services because ConfigServices registers the
                 // static Log.Logger, so it is assigned there as well as kept in _logger.

@@ -94,9 +94,7 @@ public class CadActionService(ILogger? logger) : ICadActionService, IActionServi
                         case "IsHealth":
                             var isHealth = Deserialize<IsHealthServerMethod>(json);
                             {
-                                var result = await IsHealth();
-                                int isHealthResult = result;
-                                var returnResult = ReturnMethodResultFactory.Create(isHealthResult);
+                                var returnResult = ReturnMethodResultFactory.Create(await IsHealth());
                                 var returnResultString = Serialize(returnResult);
                                 await connection.WriteAsync(returnResultString).ConfigureAwait(false);
                             }

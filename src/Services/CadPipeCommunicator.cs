@@ -27,7 +27,7 @@ public class CadPipeCommunicator(DesktopActionServiceClient desktopActionService
         if (this._server != null) throw new InvalidOperationException("管道已经启动！");
         this._server = new PipeServer<string>("Alrato.DiGICadActionService");
         this._client = new PipeClient<string>(_pipeName) { AutoReconnect = true };
-        _client.Connected += (ClientConnectedHandler);
+        _client.Connected += ClientConnectedHandler;
 
         // Both services attach their handlers before StartAsync and ConnectAsync run, so no early
         // message arrives unhandled.

@@ -9,8 +9,7 @@ internal static class CharUtils {
         // Scans from the end to the last non-digit: "Room12" stops at index 3 and returns "Room".
         // An all-digit or empty string never breaks, so it comes back unchanged.
         for (int i = value.Length - 1; 0 <= i; i--) {
-            var ci = value[i];
-            if (!char.IsDigit(ci)) {
+            if (!char.IsDigit(value[i])) {
                 finalIndex = i;
                 break;
             }

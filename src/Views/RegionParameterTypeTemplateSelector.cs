@@ -16,13 +16,12 @@ public class RegionParameterTypeTemplateSelector : DataTemplateSelector {
             return null;
         // Any other value type throws NotSupportedException naming the value, and a template
         // property left unset yields null.
-        var switchExpression = model.ValueType switch {
+        return model.ValueType switch {
             RegionParameterVelueType.String => StringDataTemplate,
             RegionParameterVelueType.Number => NumberDataTemplate,
             RegionParameterVelueType.Options => OptionsDataTemplate,
             _ => throw new NotSupportedException(model.ValueType.ToString())
         };
-        return switchExpression;
     }
 
     public DataTemplate NumberDataTemplate { get; set; }

@@ -139,8 +139,8 @@ namespace Alrato.DiG.CAD.Main.OperateWizard.ViewModel
 
             using (StreamReader reader = new StreamReader(_configPath, Encoding.UTF8))
             {
-                string headerLine = reader.ReadLine();
-                string[] headerStrs = headerLine?.Split(',');
+                // The first line is the header.
+                reader.ReadLine();
                 string line;
                 // Reading stops at the first empty line, so rows after a blank line are ignored.
                 while (!string.IsNullOrEmpty(line = reader.ReadLine()))

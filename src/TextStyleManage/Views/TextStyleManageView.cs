@@ -62,19 +62,17 @@ public partial class TextStyleManageView : ChromelessWindow {
 
     private void DoubleTextBoxInGridEdit_LostFocus(object sender, RoutedEventArgs e) {
         if (sender is DoubleTextBox doubleTextBox) {
-            var value = doubleTextBox.Value;
             // Re-renders the text from the parsed Value, so the shown text matches the stored
             // number after editing. The grid variant also undoes the white background set on
             // focus.
-            doubleTextBox.Text = value.ToString();
+            doubleTextBox.Text = doubleTextBox.Value.ToString();
             doubleTextBox.Background = Brushes.Transparent;
         }
     }
 
     private void DoubleTextBox_LostFocus(object sender, RoutedEventArgs e) {
         if (sender is DoubleTextBox doubleTextBox) {
-            var value = doubleTextBox.Value;
-            doubleTextBox.Text = value.ToString();
+            doubleTextBox.Text = doubleTextBox.Value.ToString();
         }
     }
 
