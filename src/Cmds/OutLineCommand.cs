@@ -10,7 +10,7 @@ namespace Alrato.DiG.CAD.Main.Cmds;
 /// <summary>
 /// 绘制轮廓线
 /// </summary>
-[WizardCommand("定义轮廓线", "OutlineFromLines.png", "基础信息")]
+[WizardCommand(Name, "OutlineFromLines.png", "基础信息")]
 public sealed partial class OutLineCommand : FsCommand
 {
     public const string Name = "定义轮廓线";

@@ -25,10 +25,10 @@ internal static class AcadSubWindowUtils {
         // matching icon brush entry.
         window.Resources = null;
         if (TheMainApp.AllowDarkTheme && TheMainApp.CurrentThemeIsDark()) {
-            SfSkinManager.SetTheme(window, new Theme("FluentDark"));
+            SfSkinManager.SetTheme(window, new Theme(TheMainApp.DarkThemeName));
             window.Resources["IconForeground"] = window.Resources["IconWhite"];
         } else {
-            SfSkinManager.SetTheme(window, new Theme("FluentLight"));
+            SfSkinManager.SetTheme(window, new Theme(TheMainApp.LightThemeName));
             window.Resources["IconForeground"] = window.Resources["IconBlack"];
         }
 
