@@ -1,4 +1,4 @@
-// The plug-in's command-line jobs on a stand-in drawing: the prompt helpers, DiGLayerManagTest,
+// The plug-in's command-line work on a stand-in drawing: the prompt helpers, DiGLayerManagTest,
 // DiGOutline's builder and the document handler.
 using System;
 using System.Collections.Generic;
