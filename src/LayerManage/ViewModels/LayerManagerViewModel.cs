@@ -31,7 +31,7 @@ namespace Alrato.DiG.CAD.Main.LayerManage.ViewModels
       /// The first entry wins for a repeated LayerName, so a name in groups "A" and "B" takes A's
       /// settings. Lookup is linear per item, quadratic in row count.
       /// </summary>
-      private List<LayerInfo> ItemSourceDeal
+      private List<LayerInfo> DistinctLayerInfos
       {
          get
          {
@@ -125,13 +125,13 @@ namespace Alrato.DiG.CAD.Main.LayerManage.ViewModels
          try
          {
             // Converts every row, including duplicate names, so the saved sheet keeps all groups
-            // while only ItemSourceDeal reaches the drawing.
+            // while only DistinctLayerInfos reaches the drawing.
             var layerInfos = ConvertLayerInfos(_allLayerModel);
             LayerManager.UpdateLayerDic(layerInfos);
 
             // Only creates layers absent from the drawing; existing layers keep their current
             // properties.
-            foreach (var info in ItemSourceDeal)
+            foreach (var info in DistinctLayerInfos)
             {
                if (!LayerManager.CheckStyleExist(info.layerName))
                {
@@ -159,7 +159,7 @@ namespace Alrato.DiG.CAD.Main.LayerManage.ViewModels
             LayerManager.UpdateLayerDic(layerInfos);
 
             // Only layers already in the drawing are updated; missing ones are not created here.
-            foreach (var info in ItemSourceDeal)
+            foreach (var info in DistinctLayerInfos)
             {
                if (LayerManager.CheckStyleExist(info.layerName))
                {
@@ -225,7 +225,7 @@ namespace Alrato.DiG.CAD.Main.LayerManage.ViewModels
 
       /// <summary>
       /// Field-by-field copy; a field added to LayerInfo must be added here, in ConvertLayerInfos
-      /// and in ItemSourceDeal, or it is lost on round trip.
+      /// and in DistinctLayerInfos, or it is lost on round trip.
       /// </summary>
       List<LayerInfoModel> ConvertItemSource(List<LayerInfo> layerInfos)
       {

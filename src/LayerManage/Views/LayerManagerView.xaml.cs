@@ -39,12 +39,12 @@ public partial class LayerManagerView : Syncfusion.Windows.Shared.ChromelessWind
         // Only the text box named LineWeight opens the line weight dialog.
         if (textBox.Name == "LineWeight")
         {
-            LineWeightDialog dig = new LineWeightDialog();
-            System.Windows.Forms.DialogResult res = dig.ShowDialog();
+            LineWeightDialog dialog = new LineWeightDialog();
+            System.Windows.Forms.DialogResult res = dialog.ShowDialog();
             if (res == System.Windows.Forms.DialogResult.OK)
             {
                 // The dialog returns an enum name, which is converted to its short display name.
-                var lineWeight = dig.LineWeight.ToString();
+                var lineWeight = dialog.LineWeight.ToString();
                 textBox.Text = LineWeightEnumConvert.GetSimNameFromEnumName(lineWeight);
             }
         }
@@ -53,17 +53,17 @@ public partial class LayerManagerView : Syncfusion.Windows.Shared.ChromelessWind
     {
         WrapPanel wp = sender as WrapPanel;
         TextBox colorSelectBox = wp.FindName("ColorSelectBox") as TextBox;
-        ColorDialog dig = new ColorDialog();
-        dig.SetDialogTabs(ColorDialog.ColorTabs.ACITab);
+        ColorDialog dialog = new ColorDialog();
+        dialog.SetDialogTabs(ColorDialog.ColorTabs.ACITab);
         // ByBlock and ByLayer are hidden, so the result is always a plain colour index.
-        dig.IncludeByBlockByLayer = false;
+        dialog.IncludeByBlockByLayer = false;
         // The box must hold an integer colour index; otherwise Int16.Parse throws before the
         // dialog opens.
-        dig.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByAci, Int16.Parse(colorSelectBox.Text));
-        System.Windows.Forms.DialogResult res = dig.ShowDialog();
+        dialog.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByAci, Int16.Parse(colorSelectBox.Text));
+        System.Windows.Forms.DialogResult res = dialog.ShowDialog();
         if (res == System.Windows.Forms.DialogResult.OK)
         {
-            colorSelectBox.Text = dig.Color.ColorIndex.ToString();
+            colorSelectBox.Text = dialog.Color.ColorIndex.ToString();
         }
     }
 
