@@ -140,7 +140,6 @@ public class CadActionService(ILogger? logger) : ICadActionService, IActionServi
 
     private static string Serialize<T>(T obj)
     {
-        var json = System.Text.Json.JsonSerializer.Serialize(obj);
-        return json;
+        return System.Text.Json.JsonSerializer.Serialize(obj);
     }
 }
