@@ -155,8 +155,8 @@ namespace Alrato.DiG.CAD.Main.Services
             }
             catch (Exception exception)
             {
-                // Detached here too, so a failed write or a timeout leaves no handler for the next
-                // message.
+                // The handler detaches itself only after a reply it could read, so a failed write, a
+                // timeout or an unreadable reply leaves it to be detached here.
                 if (_connection != null) _connection.MessageReceived -= HandleGetActiveWorkspaceMessageReceived;
                 this.isWaitingForServerResponse = false;
                 OnExceptionOccurred(exception);
